@@ -1,0 +1,93 @@
+using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Windows.Forms;
+using DevExpress.XtraGrid;
+using Xunit;
+
+namespace ElbeRio.Tests
+{
+    public class VeritabaniTestleri
+    {
+        private readonly Program program = new Program();
+
+        [Fact]
+        public void Parametreler_ReferanslariTartiIslemTipVeTanimiYukler()
+        {
+            SqlSunucu.Hazirla(
+                "INSERT INTO FATFIS VALUES (41) INSERT INTO FATFIS VALUES (7) INSERT INTO CARFIS VALUES (3)\r\n" +
+                "INSERT INTO BARKODBOY VALUES (1001,'Terazi','27',5,5) INSERT INTO BARKODBOY VALUES (1000,'Normal','',13,0)\r\n" +
+                "INSERT INTO ISLEMTIP VALUES (2,'IADE','İade',2) INSERT INTO ISLEMTIP VALUES (1,'SATIS','Satış',1)",
+                "INSERT INTO TANIM (TANKULKOD,TANCARKOD,TANKASKOD,TANPOSKOD,TANFATONTAKI,TANFATNO,TANFATHANEBOY,TANFATTIP,TANSATFIYNO) VALUES ('K1','C001','KASA1','POS1','ABC',12,9,5,2)");
+            Program.KULKOD = "K1";
+            Program.ParamTartiTable.Clear();
+            Program.ParamTblIslemtip.Clear();
+            program.Parametreler();
+
+            Assert.Equal(new[] { 42, 4, 1, 1 }, new[] { Program.ParamFatFisRefNo, Program.ParamCarFisRefNo, Program.ParamStkFisRefNo, Program.ParamBanFisRefNo });
+            Assert.Equal(1001, Program.ParamTartiTable.Rows.Cast<DataRow>().Single()["BARBOYNO"]);
+            Assert.Equal(new object[] { "SATIS", "IADE" }, Program.ParamTblIslemtip.Rows.Cast<DataRow>().Select(r => r["ISLEMKOD"]));
+            Assert.Equal(new object[] { "C001", "KASA1", "POS1", "ABC", 12, 9, 5, 2 }, new object[] { Program.ParamCarKod, Program.ParamKasKod, Program.ParamPosKod, Program.ParamEvrOnTaki, Program.ParamEvrNo, Program.ParamEvrHaneBoy, Program.ParamFatFisTip, Program.ParamSatisFiyNo });
+            Assert.Equal(ConnectionState.Closed, Program.baglan.State);
+        }
+
+        [Fact]
+        public void Parametreler_TanimiOlmayanKullanici_DegerleriSifirlarVeUyarir()
+        {
+            SqlSunucu.Hazirla("", "INSERT INTO TANIM (TANKULKOD,TANCARKOD,TANFATNO) VALUES ('K1','C001',12)");
+            Program.KULKOD = "K2";
+            Program.ParamCarKod = "ESKI";
+            Program.ParamEvrNo = 5;
+            string kutu = null;
+            var zamanlayici = new Timer { Interval = 200 };
+            zamanlayici.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    kutu = f.Text;
+                    f.Close();
+                }
+            };
+            zamanlayici.Start();
+            program.Parametreler();
+            zamanlayici.Stop();
+
+            Assert.Equal(ObredexCommon.Islemler.ApplicationName, kutu);
+            Assert.Equal("", Program.ParamCarKod);
+            Assert.Equal(0, Program.ParamEvrNo);
+            Assert.Equal(1, Program.ParamFatFisRefNo);
+        }
+
+        [Fact]
+        public void GridDoldur_SatirlariBaglar_HatalıSorguBaglantiyiKapatir()
+        {
+            SqlSunucu.Hazirla("INSERT INTO ISLEMTIP VALUES (1,'SATIS','Satış',1) INSERT INTO ISLEMTIP VALUES (2,'IADE','İade',2)");
+            var grid = new GridControl();
+            program.Grid_doldur(grid, "SELECT TOP 1 ISLEMKOD,ISLEMACIKLAMA FROM ISLEMTIP WITH(NOLOCK) ORDER BY ISLEMNO DESC");
+            var satir = ((DataTable)grid.DataSource).Rows.Cast<DataRow>().Single();
+            Assert.Equal(new object[] { "IADE", "İade" }, satir.ItemArray);
+
+            Assert.Throws<SqlException>(() => program.Grid_doldur(grid, "SELECT * FROM OLMAYANTABLO"));
+            Assert.Equal(ConnectionState.Closed, Program.baglan.State);
+        }
+
+        [Fact]
+        public void EtaRef_HerBelgeKendiTablosuVeModulu_BuyukOlaniVerir()
+        {
+            SqlSunucu.Hazirla();
+            var komut = new SqlCommand { Connection = Program.baglan };
+            System.Func<SqlCommand, bool, int>[] yontemler = { Program.EtaRef.StokFis, Program.EtaRef.CariFis, Program.EtaRef.Fatura, Program.EtaRef.Irsaliye, Program.EtaRef.Muhasebe, Program.EtaRef.KasaFis, Program.EtaRef.BankaFis };
+            Program.baglan.Open();
+            Assert.All(yontemler, y => Assert.Equal(1, y(komut, false)));
+
+            // Module numbers 1, 2, 3, 6, 4, 38, 39: odd places get a stored number above the table's.
+            SqlSunucu.Calistir(
+                "INSERT INTO STKFIS VALUES (10) INSERT INTO CARFIS VALUES (20) INSERT INTO FATFIS VALUES (30) INSERT INTO IRSFIS VALUES (40)\r\n" +
+                "INSERT INTO MUHFIS VALUES (50) INSERT INTO KASAFIS VALUES (60) INSERT INTO BANKAFIS VALUES (70)\r\n" +
+                "INSERT INTO HARREFNO VALUES (1,5) INSERT INTO HARREFNO VALUES (2,25) INSERT INTO HARREFNO VALUES (3,8) INSERT INTO HARREFNO VALUES (6,45)\r\n" +
+                "INSERT INTO HARREFNO VALUES (4,9) INSERT INTO HARREFNO VALUES (38,65) INSERT INTO HARREFNO VALUES (39,3)");
+            Assert.Equal(new[] { 11, 25, 31, 45, 51, 65, 71 }, yontemler.Select(y => y(komut, false)));
+            Program.baglan.Close();
+        }
+    }
+}
