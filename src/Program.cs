@@ -1077,10 +1077,40 @@ namespace ElbeRio
             public static string KullaniciSifre { get => _KullaniciSifre; set => _KullaniciSifre = value; }
         }
 
+        /// <summary>
+        /// Prints the invoice whose FATFISREFNO is RefNo, its header and lines, as the report for
+        /// ReportType (a return under the return title), KopyaSayisi copies, to PrinterName.
+        /// </summary>
         public void FaturaYaz(int RefNo, string PrinterName, bool IadeFlag, short KopyaSayisi, Program.YazdirBelge ReportType)
         {
-           
-                    
+            try
+            {
+                if (baglan.State == ConnectionState.Open) baglan.Close(); baglan.Open();
+                System.Data.SqlClient.SqlCommand komut = new System.Data.SqlClient.SqlCommand();
+                komut.Connection = baglan;
+                komut.CommandText = "SELECT FATFISEVRAKNO,FATFISTAR,FATFISCARKOD,FATFISGENTOPLAM FROM FATFIS WITH(NOLOCK) WHERE FATFISREFNO=@REFNO";
+                komut.Parameters.AddWithValue("@REFNO", RefNo);
+                SqlDataAdapter adap = new SqlDataAdapter(komut);
+                DataSet veri = new DataSet();
+                adap.Fill(veri, "FATFIS");
+                komut.CommandText = "SELECT FATHARSTKKOD,FATHARMIKTAR,FATHARFIYAT,FATHARTUTAR FROM FATHAR WITH(NOLOCK) WHERE FATHARREFNO=@REFNO ORDER BY FATHARSIRANO";
+                adap.SelectCommand = komut;
+                adap.Fill(veri, "FATHAR");
+                baglan.Close();
+
+                string baslik = ReportType == YazdirBelge.BilgiFisi ? "BİLGİ FİŞİ" : ReportType == YazdirBelge.GiderPusulasi ? "GİDER PUSULASI" : "FATURA";
+                DevExpress.XtraReports.UI.XtraReport rapor = new DevExpress.XtraReports.UI.XtraReport();
+                rapor.DisplayName = IadeFlag ? "İADE " + baslik : baslik;
+                rapor.DataSource = veri;
+                printcopies = KopyaSayisi;
+                rapor.PrintingSystem.StartPrint += new PrintDocumentEventHandler(PrintingSystem_StartPrint);
+                rapor.Print(PrinterName);
+            }
+            catch (System.Exception e)
+            {
+                if (baglan.State == ConnectionState.Open) baglan.Close();
+                throw;
+            }
         }
 
         private void PrintingSystem_StartPrint(object sender, PrintDocumentEventArgs e)

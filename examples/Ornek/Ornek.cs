@@ -1,5 +1,5 @@
 // The library's example: loads the session's parameters, prints them and the next invoice number,
-// and opens a window with the operation types and the two lookups.
+// prints the latest invoice, and opens a window with the operation types and the two lookups.
 //   Ornek.exe SERVER COMPANYDB SETTINGSDB USER PASSWORD [USERCODE]
 using System;
 using System.Data.SqlClient;
@@ -31,6 +31,9 @@ namespace ElbeRio.Ornek
             Program.baglan.Open();
             Console.WriteLine("Fatura EtaRef=" + Program.EtaRef.Fatura(new SqlCommand { Connection = Program.baglan }, false));
             Program.baglan.Close();
+
+            program.FaturaYaz(Program.ParamFatFisRefNo - 1, "Yazici", false, 1, Program.YazdirBelge.Fatura);
+            Console.WriteLine("Fatura " + (Program.ParamFatFisRefNo - 1) + " printed to spool/Yazici.txt");
 
             var form = new Form { Text = "ElbeRio", Width = 640, Height = 400 };
             var grid = new GridControl { Dock = DockStyle.Fill };

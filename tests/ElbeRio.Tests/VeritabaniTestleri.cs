@@ -15,7 +15,7 @@ namespace ElbeRio.Tests
         public void Parametreler_ReferanslariTartiIslemTipVeTanimiYukler()
         {
             SqlSunucu.Hazirla(
-                "INSERT INTO FATFIS VALUES (41) INSERT INTO FATFIS VALUES (7) INSERT INTO CARFIS VALUES (3)\r\n" +
+                "INSERT INTO FATFIS (FATFISREFNO) VALUES (41) INSERT INTO FATFIS (FATFISREFNO) VALUES (7) INSERT INTO CARFIS VALUES (3)\r\n" +
                 "INSERT INTO BARKODBOY VALUES (1001,'Terazi','27',5,5) INSERT INTO BARKODBOY VALUES (1000,'Normal','',13,0)\r\n" +
                 "INSERT INTO ISLEMTIP VALUES (2,'IADE','İade',2) INSERT INTO ISLEMTIP VALUES (1,'SATIS','Satış',1)",
                 "INSERT INTO TANIM (TANKULKOD,TANCARKOD,TANKASKOD,TANPOSKOD,TANFATONTAKI,TANFATNO,TANFATHANEBOY,TANFATTIP,TANSATFIYNO) VALUES ('K1','C001','KASA1','POS1','ABC',12,9,5,2)");
@@ -82,12 +82,31 @@ namespace ElbeRio.Tests
 
             // Module numbers 1, 2, 3, 6, 4, 38, 39: odd places get a stored number above the table's.
             SqlSunucu.Calistir(
-                "INSERT INTO STKFIS VALUES (10) INSERT INTO CARFIS VALUES (20) INSERT INTO FATFIS VALUES (30) INSERT INTO IRSFIS VALUES (40)\r\n" +
+                "INSERT INTO STKFIS VALUES (10) INSERT INTO CARFIS VALUES (20) INSERT INTO FATFIS (FATFISREFNO) VALUES (30) INSERT INTO IRSFIS VALUES (40)\r\n" +
                 "INSERT INTO MUHFIS VALUES (50) INSERT INTO KASAFIS VALUES (60) INSERT INTO BANKAFIS VALUES (70)\r\n" +
                 "INSERT INTO HARREFNO VALUES (1,5) INSERT INTO HARREFNO VALUES (2,25) INSERT INTO HARREFNO VALUES (3,8) INSERT INTO HARREFNO VALUES (6,45)\r\n" +
                 "INSERT INTO HARREFNO VALUES (4,9) INSERT INTO HARREFNO VALUES (38,65) INSERT INTO HARREFNO VALUES (39,3)");
             Assert.Equal(new[] { 11, 25, 31, 45, 51, 65, 71 }, yontemler.Select(y => y(komut, false)));
             Program.baglan.Close();
+        }
+    
+
+        [Fact]
+        public void FaturaYaz_BaslikVeSatirlariKopyaSayisiKadarYazar_IadeBasligi()
+        {
+            SqlSunucu.Hazirla(
+                "INSERT INTO FATFIS VALUES (41,'A-000041','2026-12-01','C001',250) INSERT INTO FATFIS VALUES (42,'A-000042','2026-12-02','C002',9)\r\n" +
+                "INSERT INTO FATHAR VALUES (41,2,'STK002',1,50,50) INSERT INTO FATHAR VALUES (41,1,'STK001',2,100,200) INSERT INTO FATHAR VALUES (42,1,'STK009',1,9,9)");
+            string yazici = "Yazici" + System.Guid.NewGuid().ToString("N");
+            program.FaturaYaz(41, yazici, false, 2, Program.YazdirBelge.Fatura);
+            string[] satirlar = System.IO.File.ReadAllLines(System.IO.Path.Combine(System.Environment.CurrentDirectory, "spool", yazici + ".txt"));
+            Assert.Equal(2, satirlar.Count(s => s == "FATURA"));
+            Assert.Equal(2, satirlar.Count(s => s.StartsWith("A-000041\t")));
+            Assert.Equal(new[] { "STK001", "STK002", "STK001", "STK002" }, satirlar.Where(s => s.StartsWith("STK")).Select(s => s.Split('\t')[0]));
+            Assert.DoesNotContain(satirlar, s => s.Contains("42"));
+
+            program.FaturaYaz(42, yazici + "I", true, 1, Program.YazdirBelge.Fatura);
+            Assert.Equal("İADE FATURA", System.IO.File.ReadAllLines(System.IO.Path.Combine(System.Environment.CurrentDirectory, "spool", yazici + "I.txt"))[0]);
         }
     }
 }
