@@ -57,6 +57,18 @@ namespace ElbeRio.Tests
             Assert.False(Program.EFaturaKontrol.Kontrol("2222222222"));
             Assert.False(Program.EFaturaKontrol.Kontrol("9999999999"));
             Assert.Equal("Lütfen Vergi No Giriniz ...", Assert.Throws<Exception>(() => Program.EFaturaKontrol.Kontrol("")).Message);
+
+            // A refused login stops the check with the service's description.
+            string kullanici = Program.EFaturaKontrol.KullaniciKodu;
+            Program.EFaturaKontrol.KullaniciKodu = "";
+            try
+            {
+                Assert.Equal("Kullanıcı adı boş olamaz.", Assert.Throws<Exception>(() => Program.EFaturaKontrol.Kontrol("1111111111")).Message);
+            }
+            finally
+            {
+                Program.EFaturaKontrol.KullaniciKodu = kullanici;
+            }
         }
     }
 }
