@@ -10,7 +10,7 @@ namespace ElbeRio.RcoEFat
 {
     public class IntegrationServiceSoapClient
     {
-        public static string KullaniciDosyasi = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GibKullanicilari.txt");
+        private static readonly string KullaniciDosyasi = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GibKullanicilari.txt");
 
         private readonly HashSet<string> _Oturumlar = new HashSet<string>();
 

@@ -148,8 +148,9 @@ namespace ElbeRio.SqlServer
             do
             {
                 byte[] baslik = Oku(8);
-                Tip = baslik == null ? (byte)0 : baslik[0];
+                Tip = 0;
                 if (baslik == null) return null;
+                Tip = baslik[0];
                 durum = baslik[1];
                 byte[] govde = Oku(((baslik[2] << 8) | baslik[3]) - 8);
                 if (govde == null) return null;
@@ -237,7 +238,7 @@ namespace ElbeRio.SqlServer
         private byte[] Yurut(string Sql, Dictionary<string, object> Parametreler, bool Yordam)
         {
             var y = new Yazici();
-            byte done = Yordam ? (byte)0xFF : (byte)0xFD;
+            byte done = Yordam ? (byte)0xFF : (byte)0xFD, son = Yordam ? (byte)0xFE : (byte)0xFD;
             try
             {
                 foreach (Sonuc s in _TSql.Calistir(Sql, Parametreler ?? new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase)))
@@ -252,10 +253,10 @@ namespace ElbeRio.SqlServer
             }
             catch (Exception ex)
             {
-                return y.Baytlar(Hata(ex.Message, Yordam ? (byte)0xFE : (byte)0xFD)).Dizi();
+                return y.Baytlar(Hata(ex.Message, son)).Dizi();
             }
             if (Yordam) y.Bayt(0x79).Tam(0);
-            return y.Baytlar(Bitti(Yordam ? (byte)0xFE : (byte)0xFD, 0, 0, 0)).Dizi();
+            return y.Baytlar(Bitti(son, 0, 0, 0)).Dizi();
         }
 
         private static byte[] Bitti(byte Token, int Durum, int Komut, long Sayi)
