@@ -192,12 +192,13 @@ namespace ElbeRio
             }
             catch (System.Exception ex)
             {
-                // Every exception is swallowed here. A caller gets no error and may be left with
-                // only some of the Param fields filled in.
+                // The shared connection, and with it an open reader, is closed and the exception
+                // is rethrown, so a caller does not go on with only some Param fields filled in.
                 ProjectData.SetProjectError(ex);
                 System.Exception e = ex;
                 ProjectData.ClearProjectError();
-
+                if (baglan.State == ConnectionState.Open) baglan.Close();
+                throw;
             }
 
         }
@@ -917,12 +918,12 @@ namespace ElbeRio
 
                                 "UPDATE STKKART SET STKBAKIYE=0,STKBAKIYE2=0,STKBAKIYE3=0,STKBAKIYE4=0,STKBAKIYE5=0 WHERE STKKOD=@KOD\r\n" +
                                 "UPDATE STKKART SET STKBAKIYE=MIZAN.MIK1,STKBAKIYE2=MIZAN.MIK2,STKBAKIYE3=MIZAN.MIK3,STKBAKIYE4=MIZAN.MIK4,STKBAKIYE5=MIZAN.MIK5 FROM STKKART KART\r\n" +
-                                "INNER JOIN (SELECT CASE WHEN STKRAKTIP=1 THEN SUM(STKBORC)-SUM(STKALACAK) ELSE 0 END MIK1,\r\n" +
-                                "CASE WHEN STKRAKTIP=2 THEN SUM(STKBORC)-SUM(STKALACAK) ELSE 0 END MIK2,\r\n" +
-                                "CASE WHEN STKRAKTIP=3 THEN SUM(STKBORC)-SUM(STKALACAK) ELSE 0 END MIK3,\r\n" +
-                                "CASE WHEN STKRAKTIP=4 THEN SUM(STKBORC)-SUM(STKALACAK) ELSE 0 END MIK4,\r\n" +
-                                "CASE WHEN STKRAKTIP=5 THEN SUM(STKBORC)-SUM(STKALACAK) ELSE 0 END MIK5,STKKOD\r\n" +
-                                " FROM STKMIZDEGER WHERE STKRAKTIP IN(1,2,3,4,5) AND STKKOD=@KOD GROUP BY STKRAKTIP,STKKOD) MIZAN\r\n" +
+                                "INNER JOIN (SELECT SUM(CASE WHEN STKRAKTIP=1 THEN STKBORC-STKALACAK ELSE 0 END) MIK1,\r\n" +
+                                "SUM(CASE WHEN STKRAKTIP=2 THEN STKBORC-STKALACAK ELSE 0 END) MIK2,\r\n" +
+                                "SUM(CASE WHEN STKRAKTIP=3 THEN STKBORC-STKALACAK ELSE 0 END) MIK3,\r\n" +
+                                "SUM(CASE WHEN STKRAKTIP=4 THEN STKBORC-STKALACAK ELSE 0 END) MIK4,\r\n" +
+                                "SUM(CASE WHEN STKRAKTIP=5 THEN STKBORC-STKALACAK ELSE 0 END) MIK5,STKKOD\r\n" +
+                                " FROM STKMIZDEGER WHERE STKRAKTIP IN(1,2,3,4,5) AND STKKOD=@KOD GROUP BY STKKOD) MIZAN\r\n" +
                                 " ON MIZAN.STKKOD=KART.STKKOD\r\n" +
 
                                 "INSERT INTO DEPSTKKART(\r\n" +

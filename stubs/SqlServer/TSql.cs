@@ -1,7 +1,8 @@
 // Part of the SQL Server stand-in (see Sunucu.cs): runs a T-SQL batch on SQLite. It splits the batch
 // into statements, keeps DECLAREd @variables and their SET values for the later statements, and
-// rewrites only the forms this project sends: WITH(NOLOCK), ISNULL, TOP n (also in a sub-query) and
-// DB..TABLE (another database's file, attached). CASE ... END runs on SQLite as it is.
+// rewrites only the forms this project sends: WITH(NOLOCK), ISNULL, TOP n (also in a sub-query),
+// DB..TABLE (another database's file, attached), YEAR/MONTH and UPDATE T ... FROM T ALIAS.
+// CASE ... END runs on SQLite as it is.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -144,6 +145,23 @@ namespace ElbeRio.SqlServer
             string sql = Regex.Replace(Ifade, @"\bWITH\s*\(\s*NOLOCK\s*\)", "", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\bISNULL\s*\(", "IFNULL(", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\[?(\w+)\]?\.\.", x => Ekle(x.Groups[1].Value));
+            sql = Regex.Replace(sql, @"\b(YEAR|MONTH)\s*\(", x => x.Groups[1].Value.ToUpperInvariant() == "YEAR" ? "STRFTIME('%Y'," : "STRFTIME('%m',", RegexOptions.IgnoreCase);
+            // UPDATE T ... FROM T ALIAS updates the aliased rows; SQLite joins T to FROM, so the two are tied by rowid.
+            Match u = Regex.Match(Disarda(sql), @"^\s*UPDATE\s+(\w+)\s+SET\b.*?\b(FROM\s+\1)\s+(?!INNER\b|LEFT\b|JOIN\b|WHERE\b)(\w+)", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            if (u.Success)
+            {
+                string kosul = " " + u.Groups[1].Value + ".rowid=" + u.Groups[3].Value + ".rowid_";
+                string d = Disarda(sql);
+                int yer = -1;
+                for (int i = u.Index + u.Length, derinlik = 0; i < d.Length && yer < 0; i++)
+                {
+                    if (d[i] == '(') derinlik++;
+                    else if (d[i] == ')') derinlik--;
+                    else if (derinlik == 0 && Regex.IsMatch(d.Substring(i), @"^WHERE\b", RegexOptions.IgnoreCase) && !char.IsLetterOrDigit(d[i - 1])) yer = i + 5;
+                }
+                sql = yer < 0 ? sql.TrimEnd() + " WHERE" + kosul : sql.Insert(yer, kosul + " AND");
+                sql = sql.Remove(u.Groups[2].Index, u.Groups[2].Length).Insert(u.Groups[2].Index, "FROM (SELECT rowid AS rowid_,* FROM " + u.Groups[1].Value + ")");
+            }
             for (Match m; (m = Regex.Matches(sql, @"\bSELECT\s+TOP\s*\(?\s*(\d+)\s*\)?\s", RegexOptions.IgnoreCase).Cast<Match>().LastOrDefault()) != null;)
             {
                 int son = KapsamSonu(sql, m.Index + m.Length);

@@ -29,6 +29,11 @@ namespace ElbeRio.Tests
             Assert.Equal(new object[] { "SATIS", "IADE" }, Program.ParamTblIslemtip.Rows.Cast<DataRow>().Select(r => r["ISLEMKOD"]));
             Assert.Equal(new object[] { "C001", "KASA1", "POS1", "ABC", 12, 9, 5, 2 }, new object[] { Program.ParamCarKod, Program.ParamKasKod, Program.ParamPosKod, Program.ParamEvrOnTaki, Program.ParamEvrNo, Program.ParamEvrHaneBoy, Program.ParamFatFisTip, Program.ParamSatisFiyNo });
             Assert.Equal(ConnectionState.Closed, Program.baglan.State);
+
+            // A settings database without TANIM stops the load with its error and closes the connection.
+            Program.ObredexName = "YOK" + Program.ObredexName;
+            Assert.Throws<SqlException>(() => program.Parametreler());
+            Assert.Equal(ConnectionState.Closed, Program.baglan.State);
         }
 
         [Fact]
@@ -90,6 +95,23 @@ namespace ElbeRio.Tests
             Program.baglan.Close();
         }
     
+
+        [Fact]
+        public void MizanDegerleriStok_KartVeDepoBakiyeleriHerMiktarTipini_BaskaKartaDokunmaz()
+        {
+            SqlSunucu.Hazirla(
+                "INSERT INTO STKKART (STKKOD) VALUES ('S1') INSERT INTO STKKART (STKKOD,STKBAKIYE) VALUES ('S2',99)\r\n" +
+                "INSERT INTO STKHAR (STKHARSTKKOD,STKHARTAR,STKHARGCFLAG,STKHARANADEPO,STKHARMIKTAR,STKHARMIKTAR2) VALUES ('S1','2026-11-03',1,'D1',10,4)\r\n" +
+                "INSERT INTO STKHAR (STKHARSTKKOD,STKHARTAR,STKHARGCFLAG,STKHARANADEPO,STKHARMIKTAR,STKHARMIKTAR2) VALUES ('S1','2026-12-01',2,'D1',3,1)");
+            SqlSunucu.Calistir(Program.MizanDegerleri.Stok("S1"));
+
+            var kartlar = new DataTable();
+            new SqlDataAdapter("SELECT STKKOD,STKBAKIYE,STKBAKIYE2 FROM STKKART ORDER BY STKKOD", Program.baglan.ConnectionString).Fill(kartlar);
+            Assert.Equal(new[] { "S1 7 3", "S2 99 0" }, kartlar.Rows.Cast<DataRow>().Select(r => r[0] + " " + System.Convert.ToInt32(r[1]) + " " + System.Convert.ToInt32(r[2])));
+            var depo = new DataTable();
+            new SqlDataAdapter("SELECT DEPSTKDEPOKOD,DEPSTKBAKIYE,DEPSTKBAKIYE2 FROM DEPSTKKART WHERE DEPSTKSTKKOD='S1'", Program.baglan.ConnectionString).Fill(depo);
+            Assert.Equal("D1 7 3", depo.Rows.Cast<DataRow>().Select(r => r[0] + " " + System.Convert.ToInt32(r[1]) + " " + System.Convert.ToInt32(r[2])).Single());
+        }
 
         [Fact]
         public void FaturaYaz_BaslikVeSatirlariKopyaSayisiKadarYazar_IadeBasligi()
