@@ -147,17 +147,16 @@ namespace ElbeRio.SqlServer
             sql = Regex.Replace(sql, @"\[?(\w+)\]?\.\.", x => Ekle(x.Groups[1].Value));
             sql = Regex.Replace(sql, @"\b(YEAR|MONTH)\s*\(", x => x.Groups[1].Value.ToUpperInvariant() == "YEAR" ? "STRFTIME('%Y'," : "STRFTIME('%m',", RegexOptions.IgnoreCase);
             // UPDATE T ... FROM T ALIAS updates the aliased rows; SQLite joins T to FROM, so the two are tied by rowid.
-            Match u = Regex.Match(Disarda(sql), @"^\s*UPDATE\s+(\w+)\s+SET\b.*?\b(FROM\s+\1)\s+(?!INNER\b|LEFT\b|JOIN\b|WHERE\b)(\w+)", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            string d = Disarda(sql);
+            Match u = Regex.Match(d, @"^\s*UPDATE\s+(\w+)\s+SET\b.*?\b(FROM\s+\1)\s+(?!INNER\b|LEFT\b|JOIN\b|WHERE\b)(\w+)", RegexOptions.Singleline | RegexOptions.IgnoreCase);
             if (u.Success)
             {
                 string kosul = " " + u.Groups[1].Value + ".rowid=" + u.Groups[3].Value + ".rowid_";
-                string d = Disarda(sql);
-                int yer = -1;
-                for (int i = u.Index + u.Length, derinlik = 0; i < d.Length && yer < 0; i++)
+                int yer = -1, derinlik = 0;
+                foreach (Match k in new Regex(@"[()]|\bWHERE\b", RegexOptions.IgnoreCase).Matches(d, u.Index + u.Length))
                 {
-                    if (d[i] == '(') derinlik++;
-                    else if (d[i] == ')') derinlik--;
-                    else if (derinlik == 0 && Regex.IsMatch(d.Substring(i), @"^WHERE\b", RegexOptions.IgnoreCase) && !char.IsLetterOrDigit(d[i - 1])) yer = i + 5;
+                    derinlik += k.Value == "(" ? 1 : k.Value == ")" ? -1 : 0;
+                    if (derinlik == 0 && k.Length == 5) { yer = k.Index + 5; break; }
                 }
                 sql = yer < 0 ? sql.TrimEnd() + " WHERE" + kosul : sql.Insert(yer, kosul + " AND");
                 sql = sql.Remove(u.Groups[2].Index, u.Groups[2].Length).Insert(u.Groups[2].Index, "FROM (SELECT rowid AS rowid_,* FROM " + u.Groups[1].Value + ")");

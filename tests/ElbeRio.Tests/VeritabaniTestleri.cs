@@ -105,12 +105,14 @@ namespace ElbeRio.Tests
                 "INSERT INTO STKHAR (STKHARSTKKOD,STKHARTAR,STKHARGCFLAG,STKHARANADEPO,STKHARMIKTAR,STKHARMIKTAR2) VALUES ('S1','2026-12-01',2,'D1',3,1)");
             SqlSunucu.Calistir(Program.MizanDegerleri.Stok("S1"));
 
-            var kartlar = new DataTable();
-            new SqlDataAdapter("SELECT STKKOD,STKBAKIYE,STKBAKIYE2 FROM STKKART ORDER BY STKKOD", Program.baglan.ConnectionString).Fill(kartlar);
-            Assert.Equal(new[] { "S1 7 3", "S2 99 0" }, kartlar.Rows.Cast<DataRow>().Select(r => r[0] + " " + System.Convert.ToInt32(r[1]) + " " + System.Convert.ToInt32(r[2])));
-            var depo = new DataTable();
-            new SqlDataAdapter("SELECT DEPSTKDEPOKOD,DEPSTKBAKIYE,DEPSTKBAKIYE2 FROM DEPSTKKART WHERE DEPSTKSTKKOD='S1'", Program.baglan.ConnectionString).Fill(depo);
-            Assert.Equal("D1 7 3", depo.Rows.Cast<DataRow>().Select(r => r[0] + " " + System.Convert.ToInt32(r[1]) + " " + System.Convert.ToInt32(r[2])).Single());
+            System.Func<string, string[]> satirlar = sorgu =>
+            {
+                var tablo = new DataTable();
+                new SqlDataAdapter(sorgu, Program.baglan.ConnectionString).Fill(tablo);
+                return tablo.Rows.Cast<DataRow>().Select(r => r[0] + " " + System.Convert.ToInt32(r[1]) + " " + System.Convert.ToInt32(r[2])).ToArray();
+            };
+            Assert.Equal(new[] { "S1 7 3", "S2 99 0" }, satirlar("SELECT STKKOD,STKBAKIYE,STKBAKIYE2 FROM STKKART ORDER BY STKKOD"));
+            Assert.Equal("D1 7 3", satirlar("SELECT DEPSTKDEPOKOD,DEPSTKBAKIYE,DEPSTKBAKIYE2 FROM DEPSTKKART WHERE DEPSTKSTKKOD='S1'").Single());
         }
 
         [Fact]
