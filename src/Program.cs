@@ -1,7 +1,6 @@
 using ObredexCommon.Obredex.Editors;
 using System;
 using System.Data;
-using System.Text;
 using System.Windows.Forms;
 using System.Data.SqlClient;
 using DevExpress.XtraEditors;
@@ -190,13 +189,10 @@ namespace ElbeRio
                 ParamYeniCarKart = false;
                 ParamYeniStkKart = false;
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
                 // The shared connection, and with it an open reader, is closed and the exception
                 // is rethrown, so a caller does not go on with only some Param fields filled in.
-                ProjectData.SetProjectError(ex);
-                System.Exception e = ex;
-                ProjectData.ClearProjectError();
                 if (baglan.State == ConnectionState.Open) baglan.Close();
                 throw;
             }
@@ -222,7 +218,7 @@ namespace ElbeRio
                 grid.DataSource = dt;
                 baglan.Close();
             }
-            catch (System.Exception e)
+            catch (System.Exception)
             {
                 // The shared connection is closed before the exception is rethrown, so the next
                 // caller does not find it left open.
@@ -245,13 +241,13 @@ namespace ElbeRio
                 {
                     case 1:
                         {
-                            result = default;
+                            result = 0m;
                             break;
                         }
 
                     case 2:
                         {
-                            result = decimal.One;
+                            result = 1m;
                             break;
                         }
 
@@ -281,12 +277,11 @@ namespace ElbeRio
 
                     default:
                         {
-                            result = result;
                             break;
                         }
                 }
             }
-            catch (System.Exception e)
+            catch (System.Exception)
             {
                 throw;
             }
@@ -322,11 +317,8 @@ namespace ElbeRio
                 lookedit.Properties.ValueMember = "id";
                 lookedit.Properties.DisplayMember = "name";
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
-                ProjectData.SetProjectError(ex);
-                System.Exception e = ex;
-                ProjectData.ClearProjectError();
             }
         }
         /// <summary>
@@ -609,11 +601,8 @@ namespace ElbeRio
                 lookedit.Properties.ValueMember = "id";
                 lookedit.Properties.DisplayMember = "name";
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
-                ProjectData.SetProjectError(ex);
-                System.Exception e = ex;
-                ProjectData.ClearProjectError();
             }
         }
         /// <summary>
@@ -633,10 +622,8 @@ namespace ElbeRio
                 {
                     result = Strings.Replace(deger, ",", ".", 1, -1, Microsoft.VisualBasic.CompareMethod.Binary);
                 }
-
-                result = result;
             }
-            catch (System.Exception e)
+            catch (System.Exception)
             {
                 throw;
             }
@@ -664,7 +651,7 @@ namespace ElbeRio
                     komut.CommandText = "declare @FIS INT,@TBL INT\r\nSET @FIS=ISNULL((SELECT MAX(STKFISREFNO) FROM STKFIS WITH(NOLOCK)),0)+1\r\nSET @TBL=ISNULL((SELECT TOP 1 HARREFDEGER FROM HARREFNO WHERE HARREFMODUL=1),1)\r\nSELECT CASE WHEN @TBL>=@FIS THEN @TBL ELSE @FIS END NO";
                     return Conversions.ToInteger(komut.ExecuteScalar());
                 }
-                catch (System.Exception e)
+                catch (System.Exception)
                 {
                     throw;
                 }
@@ -679,7 +666,7 @@ namespace ElbeRio
                     komut.CommandText = "declare @FIS INT,@TBL INT\r\nSET @FIS=ISNULL((SELECT MAX(CARFISREFNO) FROM CARFIS WITH(NOLOCK)),0)+1\r\nSET @TBL=ISNULL((SELECT TOP 1 HARREFDEGER FROM HARREFNO WHERE HARREFMODUL=2),1)\r\nSELECT CASE WHEN @TBL>=@FIS THEN @TBL ELSE @FIS END NO";
                     return Conversions.ToInteger(komut.ExecuteScalar());
                 }
-                catch (System.Exception e)
+                catch (System.Exception)
                 {
                     throw;
                 }
@@ -694,7 +681,7 @@ namespace ElbeRio
                     komut.CommandText = "declare @FIS INT,@TBL INT\r\nSET @FIS=ISNULL((SELECT MAX(FATFISREFNO) FROM FATFIS WITH(NOLOCK)),0)+1\r\nSET @TBL=ISNULL((SELECT TOP 1 HARREFDEGER FROM HARREFNO WHERE HARREFMODUL=3),1)\r\nSELECT CASE WHEN @TBL>=@FIS THEN @TBL ELSE @FIS END NO";
                     return Conversions.ToInteger(komut.ExecuteScalar());
                 }
-                catch (System.Exception e)
+                catch (System.Exception)
                 {
                     throw;
                 }
@@ -709,7 +696,7 @@ namespace ElbeRio
                     komut.CommandText = "declare @FIS INT,@TBL INT\r\nSET @FIS=ISNULL((SELECT MAX(IRSFISREFNO) FROM IRSFIS WITH(NOLOCK)),0)+1\r\nSET @TBL=ISNULL((SELECT TOP 1 HARREFDEGER FROM HARREFNO WHERE HARREFMODUL=6),1)\r\nSELECT CASE WHEN @TBL>=@FIS THEN @TBL ELSE @FIS END NO";
                     return Conversions.ToInteger(komut.ExecuteScalar());
                 }
-                catch (System.Exception e)
+                catch (System.Exception)
                 {
                     throw;
                 }
@@ -724,7 +711,7 @@ namespace ElbeRio
                     komut.CommandText = "declare @FIS INT,@TBL INT\r\nSET @FIS=ISNULL((SELECT MAX(MUHFISREFNO) FROM MUHFIS WITH(NOLOCK)),0)+1\r\nSET @TBL=ISNULL((SELECT TOP 1 HARREFDEGER FROM HARREFNO WHERE HARREFMODUL=4),1)\r\nSELECT CASE WHEN @TBL>=@FIS THEN @TBL ELSE @FIS END NO";
                     return Conversions.ToInteger(komut.ExecuteScalar());
                 }
-                catch (System.Exception e)
+                catch (System.Exception)
                 {
                     throw;
                 }
@@ -739,7 +726,7 @@ namespace ElbeRio
                     komut.CommandText = "declare @FIS INT,@TBL INT\r\nSET @FIS=ISNULL((SELECT MAX(KASFISREFNO) FROM KASAFIS WITH(NOLOCK)),0)+1\r\nSET @TBL=ISNULL((SELECT TOP 1 HARREFDEGER FROM HARREFNO WHERE HARREFMODUL=38),1)\r\nSELECT CASE WHEN @TBL>=@FIS THEN @TBL ELSE @FIS END NO";
                     return Conversions.ToInteger(komut.ExecuteScalar());
                 }
-                catch (System.Exception e)
+                catch (System.Exception)
                 {
                     throw;
                 }
@@ -754,7 +741,7 @@ namespace ElbeRio
                     komut.CommandText = "declare @FIS INT,@TBL INT\r\nSET @FIS=ISNULL((SELECT MAX(BANFISREFNO) FROM BANKAFIS WITH(NOLOCK)),0)+1\r\nSET @TBL=ISNULL((SELECT TOP 1 HARREFDEGER FROM HARREFNO WHERE HARREFMODUL=39),1)\r\nSELECT CASE WHEN @TBL>=@FIS THEN @TBL ELSE @FIS END NO";
                     return Conversions.ToInteger(komut.ExecuteScalar());
                 }
-                catch (System.Exception e)
+                catch (System.Exception)
                 {
                     throw;
                 }
@@ -1038,7 +1025,6 @@ namespace ElbeRio
                     // thrown exception, so it is rethrown here with its description.
                     if (_DongusonucuXML.Exception != null) throw new System.Exception(_DongusonucuXML.Exception.Description);
 
-                    var XmlRapor = new StringBuilder();
                     foreach (var _DongusonucuXMLStr in _DongusonucuXML.Result)
                     {
                         if (_DongusonucuXMLStr.Unit == "PK")
@@ -1055,9 +1041,8 @@ namespace ElbeRio
                     }
 
                 }
-                catch (System.Exception e)
+                catch (System.Exception)
                 {
-                    Program program = new Program();
                     throw;
                 }
 
@@ -1107,7 +1092,7 @@ namespace ElbeRio
                 rapor.PrintingSystem.StartPrint += new PrintDocumentEventHandler(PrintingSystem_StartPrint);
                 rapor.Print(PrinterName);
             }
-            catch (System.Exception e)
+            catch (System.Exception)
             {
                 if (baglan.State == ConnectionState.Open) baglan.Close();
                 throw;
