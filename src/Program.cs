@@ -1020,14 +1020,14 @@ namespace ElbeRio
 
                     // A new login runs on every check, so each check uses a fresh session ID.
                     Login();
-                    var _DongusonucuXML = _Service.DGNCheckGibUser(_SessionID, new GIBUser() {Identifier = VergiNo });
+                    var yanit = _Service.DGNCheckGibUser(_SessionID, new GIBUser() {Identifier = VergiNo });
                     // A service-side error comes back inside the response object rather than as a
                     // thrown exception, so it is rethrown here with its description.
-                    if (_DongusonucuXML.Exception != null) throw new System.Exception(_DongusonucuXML.Exception.Description);
+                    if (yanit.Exception != null) throw new System.Exception(yanit.Exception.Description);
 
-                    foreach (var _DongusonucuXMLStr in _DongusonucuXML.Result)
+                    foreach (var kullanici in yanit.Result)
                     {
-                        if (_DongusonucuXMLStr.Unit == "PK")
+                        if (kullanici.Unit == "PK")
                         {
                             result = true;
                             break;
@@ -1052,9 +1052,9 @@ namespace ElbeRio
             private static void Login()
             {
                 // The session ID is stored only after the login response carries no error.
-                var _DongusonucuXML = _Service.DGNLogin(KullaniciKodu, KullaniciSifre);
-                if (_DongusonucuXML.Exception != null) throw new System.Exception(_DongusonucuXML.Exception.Description);
-                _SessionID = _DongusonucuXML.SessionID;
+                var yanit = _Service.DGNLogin(KullaniciKodu, KullaniciSifre);
+                if (yanit.Exception != null) throw new System.Exception(yanit.Exception.Description);
+                _SessionID = yanit.SessionID;
             }
 
             public static string _SessionID { get => __SessionID; set => __SessionID = value; }
