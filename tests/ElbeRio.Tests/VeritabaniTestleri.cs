@@ -64,7 +64,7 @@ namespace ElbeRio.Tests
         }
 
         [Fact]
-        public void GridDoldur_SatirlariBaglar_HatalıSorguBaglantiyiKapatir()
+        public void GridDoldur_SatirlariBaglar_HataliSorguBaglantiyiKapatir()
         {
             SqlSunucu.Hazirla("INSERT INTO ISLEMTIP VALUES (1,'SATIS','Satış',1) INSERT INTO ISLEMTIP VALUES (2,'IADE','İade',2)");
             var grid = new GridControl();
